@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GeoAPI.Geometries;
-using GisSharpBlog.NetTopologySuite.IO;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO;
 
 // based on https://en.wikipedia.org/wiki/Dijkstra%27s_algorithm
 
@@ -18,13 +18,13 @@ namespace LANNOLOR.Tracing
             public Dictionary<string, IConnections> MyConnections = new Dictionary<string, IConnections>();
         }
 
-        static readonly WKBReader _wbkReader = new GisSharpBlog.NetTopologySuite.IO.WKBReader();
+        static readonly WKBReader _wbkReader = new WKBReader();
 
         private Dictionary <string, NodeInfo> _nodeInfoDictionary;
 
 	    private double GetLength(IConnections connections)
 	    {
-            ILineString lineString = _wbkReader.Read(connections.WKB) as ILineString;
+            LineString lineString = _wbkReader.Read(connections.WKB) as LineString;
 	        if (lineString == null || lineString.Coordinates.Length < 2)
 	        {
 	            return 0;
