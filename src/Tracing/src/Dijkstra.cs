@@ -18,13 +18,13 @@ namespace LANNOLOR.Tracing
             public Dictionary<string, IConnections> MyConnections = new Dictionary<string, IConnections>();
         }
 
-        static readonly WKBReader _wbkReader = new WKBReader();
+        static readonly WKBReader _wkbReader = new WKBReader();
 
         private Dictionary <string, NodeInfo> _nodeInfoDictionary;
 
 	    private double GetLength(IConnections connections)
 	    {
-            LineString lineString = _wbkReader.Read(connections.WKB) as LineString;
+            LineString lineString = _wkbReader.Read(connections.WKB) as LineString;
 	        if (lineString == null || lineString.Coordinates.Length < 2)
 	        {
 	            return 0;
