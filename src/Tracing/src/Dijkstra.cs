@@ -119,10 +119,9 @@ namespace LANNOLOR.Tracing
 				return null;
 			}
             _nodeInfoDictionary[nodeMUIDStart].Distance = 0;
-            bool finished = false;
             string currentNode = nodeMUIDStart;
             HashSet<NodeInfo> visitedSet = new HashSet<NodeInfo>();
-            while (!finished)
+            while (true)
             {
                 // check if we found a path
                 if (currentNode == nodeMUIDEnd)
