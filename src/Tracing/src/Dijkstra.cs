@@ -137,17 +137,15 @@ namespace LANNOLOR.Tracing
 	                {
 		                continue;
 	                }
+                    var nodeB = _nodeInfoDictionary[item.Item1];
+                    if (!visitedSet.Contains(nodeB))
                     {
-                        var nodeB = _nodeInfoDictionary[item.Item1];
-                        if (!visitedSet.Contains(nodeB))
-                        {
-                            unvisited.Add(nodeB);
-                        }
-                        if (item.Item2 + nodeA.Distance < nodeB.Distance)
-                        {
-                            nodeB.Distance = item.Item2 + nodeA.Distance;
-                            nodeB.previousNode = currentNode;
-                        }
+                        unvisited.Add(nodeB);
+                    }
+                    if (item.Item2 + nodeA.Distance < nodeB.Distance)
+                    {
+                        nodeB.Distance = item.Item2 + nodeA.Distance;
+                        nodeB.previousNode = currentNode;
                     }
                 }
                 // we handled the node, then in visitedSet and remove it from unvisited set
